@@ -31,8 +31,9 @@ public class CameraABController : MonoBehaviour
         m_cameraUI.OnStartStopChange += OnStartStopChange;
         m_camera.OnFinish += OnFinishMovement;
         // The slider can fire during the UI's Awake, before these handlers are attached, so the
-        // duration is seeded here. 5 matches the UI fallback.
-        OnSpeedChange(5);
+        // duration is seeded here from the saved loop time, or 5 as the UI does without a save.
+        IxdeviaSave save = SingletonBehaviour<SaveController>.Instance.LoadValues();
+        OnSpeedChange(save != null ? save.LoopTime : 5);
     }
 
     void OnStartStopChange(bool start)

@@ -37,6 +37,7 @@ public class GameManager : MonoBehaviour
         m_vg.LoadObjects();
         udpReceive = this.gameObject.GetComponent<UDPReceive>();
         ixdeviaRoot = new GameObject("Ixdevia");
+        m_visualizerUIController.OnFogChange += value => m_vg.FogLevel = value;
     }
 
     // --- Resumo do que acontece na tela, para o painel "EXTERNAL" ---

@@ -15,7 +15,7 @@ public class VisualizerGlobals : MonoBehaviour
     float _fogLevel;
     public void Awake()
     {
-        // Without a save the fog starts at 0.2. VisualizerUIController uses 0.5 for the same case.
+        // Without a save the fog starts at 0.2, as VisualizerUIController starts its slider.
         IxdeviaSave data = SingletonBehaviour<SaveController>.Instance.LoadValues();
         if(data == null)
         {
@@ -158,7 +158,7 @@ public class VisualizerGlobals : MonoBehaviour
     /// intensity is a percentage mapped onto 0..10 Unity units, so 80 gives 8. distance sets both
     /// range and the beam fall-off start at 5%, so 40 gives 2.
     /// </summary>
-    public void StandarizeSpot(Light l, byte distance, byte intensity, bool isPrism)
+    public void StandarizeSpot(Light l, byte distance, byte intensity, bool isPrism = false)
     {
         VolumetricLightBeam vl = l.GetComponentInChildren<VolumetricLightBeam>();
 

@@ -15,7 +15,7 @@ public class VisualizerUIController : MonoBehaviour
         m_sliderFog.onValueChanged.AddListener(OnFogChanged);
 
         IxdeviaSave save = SingletonBehaviour<SaveController>.Instance.LoadValues();
-        m_sliderFog.value = save != null ? save.FogLevel : 0.5f;
+        m_sliderFog.value = save != null ? save.FogLevel : 0.2f;
     }
 
     private void OnFogChanged(float value)
