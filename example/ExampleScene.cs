@@ -269,6 +269,10 @@ public class ExampleScene
                     + (vb.ixdeviaIsPrism ? " prism" : "") + "\n");
             else if (c is Camera cam)
                 sb.Append(pad + "camera " + OnOff(cam.enabled) + " fov " + cam.fieldOfView.ToString("0.##", Inv) + "\n");
+            else if (c is Slider slider)
+                sb.Append(pad + "slider " + F(slider.value) + "\n");
+            else if (c is TextMeshProUGUI label)
+                sb.Append(pad + "text " + label.text + "\n");
             else if (c is MeshFilter mf)
                 sb.Append(pad + "mesh " + (mf.sharedMesh == null ? "none" : mf.sharedMesh.name + " vertices "
                     + mf.sharedMesh.vertexCount + " submeshes " + mf.sharedMesh.subMeshCount) + "\n");
