@@ -10,11 +10,11 @@ using UnityEngine;
 public class FixturePanel : ObjectMatrix
 {
   protected int qtX;
-  protected int qtY;
-  protected bool pixel;
-  protected int firstPixel;
-  protected int qtPixels;
   protected Transform screen;
+  int qtY;
+  bool pixel;
+  int firstPixel;
+  int qtPixels;
 
   Texture2D texture;
   // Mapeamentos somam, pacote apos pacote, ate o proximo refresh (que recria o objeto).
