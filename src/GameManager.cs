@@ -187,7 +187,7 @@ public class GameManager : MonoBehaviour
                     const int mappingEnd = 9999;
                     // Reads at most 250 pixels; a coordinate of 9999 on either axis, or the end of
                     // the packet, stops the list early.
-                    for (int count = 0; count < maxPixels; count++)
+                    for (int count = 0; count < maxPixels && ixdeviaDataProcessor.Remaining > 0; count++)
                     {
                         int x = ixdeviaDataProcessor.ReadUnsignedSmallInteger();
                         int y = ixdeviaDataProcessor.ReadUnsignedSmallInteger();
@@ -846,12 +846,12 @@ public class GameManager : MonoBehaviour
             }
 
             // While a group is open, objects go under its top; the group's own GameObject is not
-            // parented to itself. Only with no group open does an object go under the root.
+            // parented to itself, and waits under the root until it closes, so a refresh clears it.
             if (dummyObjects.Count > 0 && dummyObjects.Peek() != go)
             {
                 go.transform.parent = dummyObjects.Peek().transform;
             }
-            else if (go.transform.parent == null && dummyObjects.Count == 0)
+            else if (go.transform.parent == null)
             {
                 go.transform.SetParent(ixdeviaRoot.transform, worldPositionStays: true);
             }

@@ -39,6 +39,7 @@ public abstract class SingletonBehaviour<T> : MonoBehaviour where T : MonoBehavi
     /// </summary>
     public void SetToDestroOnLoad()
     {
+        SceneManager.sceneLoaded -= SceneManager_sceneLoaded;
         SceneManager.sceneLoaded += SceneManager_sceneLoaded;
     }
 
@@ -56,6 +57,7 @@ public abstract class SingletonBehaviour<T> : MonoBehaviour where T : MonoBehavi
     /// </summary>
     private void OnDestroy()
     {
+        SceneManager.sceneLoaded -= SceneManager_sceneLoaded;
         m_instance = null;
     }
 

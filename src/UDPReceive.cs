@@ -102,6 +102,13 @@ public class UDPReceive : MonoBehaviour
             }
             queue.Enqueue(data);
         }
+
+        // Shutdown may have run before the socket was bound and found nothing to close.
+        UdpClient client = udp;
+        if (client != null)
+        {
+            client.Close();
+        }
     }
 
     void OnApplicationQuit()

@@ -46,11 +46,14 @@ public class PacketTests
     {
         using (Rig rig = new Rig())
         {
-            rig.Send(Packet.Refresh(3), Packet.Add(1, 'U', name: "old"), Packet.Add(2, 'P', name: "spot"));
+            // The group is still open when the refresh comes.
+            rig.Send(Packet.Refresh(5), Packet.Add(1, 'U', name: "old"), Packet.Add(2, 'P', name: "spot"),
+                Packet.Add(3, 'D'), Packet.Add(4, 'U', name: "inside"));
             Assert.Single(rig.Scene.VisualizerGlobals.fogLights);
             rig.Send(Packet.Refresh(4), Packet.Add(1, 'U', name: "new"));
             rig.Frames(1);
             Assert.Equal(new[] { "new" }, Names(rig.Root));
+            Assert.DoesNotContain(Host.Roots, go => go.name == "IxdeviaGroup");
             Assert.Empty(rig.Scene.VisualizerGlobals.fogLights);
             Assert.DoesNotContain("refresh", rig.Scene.GameManager.StatusText);
             rig.Frames(61);
