@@ -114,8 +114,8 @@ public class FixtureMesh : ObjectBase
     // Each vertex is three u16 components, 6 bytes; each triangle is three indices of 6 or 12
     // bytes, plus one colour byte when colours are present.
     ulong vertexBytes=(ulong)vCount*6;
-    long indexBytes=(long)vertexBytes+(long)iCount*(isU32?12:6)+(hasColors?(long)iCount:0L);
-    if (blob.Length-p<indexBytes)
+    long payloadBytes=(long)vertexBytes+(long)iCount*(isU32?12:6)+(hasColors?(long)iCount:0L);
+    if (blob.Length-p<payloadBytes)
       return false;
 
     // sanity limits: 4M verts / 8M tris covers any sane fixture model
@@ -124,16 +124,16 @@ public class FixtureMesh : ObjectBase
 
     Vector3 ext=bmax-bmin;
     Vector3[] verts=new Vector3[vCount];
-    int buildSwap=0;
-    while(buildSwap<vCount)
+    int vertex=0;
+    while(vertex<vCount)
     {
       // Positions are quantised to the bounds: 0 maps to bmin, 65535 to bmax, 32768 to about the
       // middle.
-      float lx=bmin.x+((float)ReadU16(blob,ref p)/65535.0f)*ext.x;
-      float ly=bmin.y+((float)ReadU16(blob,ref p)/65535.0f)*ext.y;
-      float lz=bmin.z+((float)ReadU16(blob,ref p)/65535.0f)*ext.z;
-      verts[buildSwap]=new Vector3(-lx,ly,lz);
-      buildSwap++;
+      float lx=bmin.x+(ReadU16(blob,ref p)/65535.0f)*ext.x;
+      float ly=bmin.y+(ReadU16(blob,ref p)/65535.0f)*ext.y;
+      float lz=bmin.z+(ReadU16(blob,ref p)/65535.0f)*ext.z;
+      verts[vertex]=new Vector3(-lx,ly,lz);
+      vertex++;
     }
     int[] tris=new int[iCount*3];
     int index=0;
@@ -148,9 +148,9 @@ public class FixtureMesh : ObjectBase
       }
       else
       {
-        a=(int)ReadU16(blob,ref p);
-        b=(int)ReadU16(blob,ref p);
-        c=(int)ReadU16(blob,ref p);
+        a=ReadU16(blob,ref p);
+        b=ReadU16(blob,ref p);
+        c=ReadU16(blob,ref p);
       }
       // Any index outside the vertex range rejects the whole blob, so the mesh is never built from
       // a partial read.
