@@ -144,12 +144,12 @@ public class VisualizerGlobals : MonoBehaviour
         objHD.Add(Resources.Load("HDs/32", typeof(GameObject)) as GameObject);
 
         // Only cameras tagged MainCamera are kept. Inactive cameras are not found.
-        Camera[] l = FindObjectsByType<Camera>(FindObjectsSortMode.None);
-        foreach (var a in l)
+        Camera[] cameras = FindObjectsByType<Camera>(FindObjectsSortMode.None);
+        foreach (var cam in cameras)
         {
-            if (a.tag == "MainCamera")
+            if (cam.tag == "MainCamera")
             {
-                mainCameras.Add(a);
+                mainCameras.Add(cam);
             }
         }
     }
